@@ -18,10 +18,7 @@ namespace FensaZa
             {
                 System.Collections.Hashtable htResult = new System.Collections.Hashtable();
 
-                Comm.Idport p = new Comm.Idport();
-                Comm.ShengTypes st = default(Comm.ShengTypes);
-
-                int flag = Comm.IGuoTeng.InitComm(p.ModeByHardface(st, port));
+                int flag = Comm.IGuoTeng.InitComm(ModeByHardface(port));
                 if (flag != 1)
                 {
                     Comm.IGuoTeng.CloseComm();
