@@ -32,7 +32,7 @@ namespace FensaZa
                     int check = Comm.IGuoTeng.Read_Content(1);
                     if (check == 1)
                     { //缓存文件名
-                        string fileName = Environment.CurrentDirectory + @"\" + "ZP.bmp";
+                        string fileName = Path.Combine(Environment.CurrentDirectory, "ZP.bmp");
                         if (!string.IsNullOrEmpty(fileName))
                         { //转化为字节流
                             photo = File.ReadAllBytes(fileName);
