@@ -12,17 +12,17 @@ namespace FensaZa
         /// </summary>
         /// <param name="port">串口号</param>
         /// <param name="ht">返回信息</param>
-        public string ReadCardId(string port, out System.Collections.Hashtable ht)
+        public string ReadCardId(string port, out Hashtable ht)
         {
             try
             {
-                System.Collections.Hashtable htResult = new System.Collections.Hashtable();
+                Hashtable htResult = new Hashtable();
 
                 int flag = Comm.IGuoTeng.InitComm(ModeByHardface(port));
                 if (flag != 1)
                 {
                     Comm.IGuoTeng.CloseComm();
-                    throw (new Exception("读卡初始化数据失败"));
+                    throw new Exception("读卡初始化数据失败");
                 }
                 //检测是否有卡片并且卡片放置是否正常
                 flag = Comm.IGuoTeng.Authenticate();
