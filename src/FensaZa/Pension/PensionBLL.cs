@@ -100,11 +100,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetPeopleName(data, 100);
+            int length = Comm.IGuoTeng.GetPeopleName(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -115,11 +115,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetPeopleSex(data, 100);
+            int length = Comm.IGuoTeng.GetPeopleSex(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -127,11 +127,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetPeopleNation(data, 100);
+            int length = Comm.IGuoTeng.GetPeopleNation(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -139,11 +139,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetPeopleBirthday(data, 100);
+            int length = Comm.IGuoTeng.GetPeopleBirthday(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -151,11 +151,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetPeopleAddress(data, 100);
+            int length = Comm.IGuoTeng.GetPeopleAddress(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -163,11 +163,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetPeopleIDCode(data, 100);
+            int length = Comm.IGuoTeng.GetPeopleIDCode(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -175,11 +175,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetDepartment(data, 100);
+            int length = Comm.IGuoTeng.GetDepartment(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -187,11 +187,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetStartDate(data, 100);
+            int length = Comm.IGuoTeng.GetStartDate(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
 
@@ -199,11 +199,11 @@ namespace FensaZa
         {
             byte[] data = null;
             data = new byte[100];
-            int name = Comm.IGuoTeng.GetEndDate(data, 100);
+            int length = Comm.IGuoTeng.GetEndDate(data, 100);
             Encoding enc;
             enc = Encoding.GetEncoding("gb2312");
-            char[] c = new Char[enc.GetCharCount(data, 0, name)];
-            enc.GetChars(data, 0, name, c, 0);
+            char[] c = new Char[enc.GetCharCount(data, 0, length)];
+            enc.GetChars(data, 0, length, c, 0);
             return new String(c);
         }
         #endregion
